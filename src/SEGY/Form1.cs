@@ -328,6 +328,14 @@ namespace SEGY
 
         }
 
+        private void adr()
+        {
+            DisposeComponents();
+            Module1.delete(input_segy);
+            Module1.delete(SP_segy);
+            Module1.delete(SP_trace);
+        }
+
         private void DisposeComponents()
         {
             IContainer container = components;
