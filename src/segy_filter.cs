@@ -156,9 +156,10 @@ internal class segy_filter : IDisposable
 
         int ramp_start = low - taper;
         // Coefficients follow GSL's halfcomplex layout, with Re at 2k-1 and Im at 2k, so both
-        // parts of a bin get the same weight.
+        // parts of a bin get the same weight; bin 0 (DC) is real and takes index 0 alone.
         do
         {
+            int re = k == 0 ? 0 : 2 * k - 1;
             if (k < ramp_start)
             {
                 if (k == 0)
@@ -177,12 +178,12 @@ internal class segy_filter : IDisposable
                 // k=15 gives 0.5. A zero taper leaves this branch empty, so it never divides.
                 double step = 2.0 / taper;
                 double weight = (-1.0 - ramp_start * step + k * step + 1.0) * 0.5;
-                filter_coefficents[2 * k - 1] = weight;
+                filter_coefficents[re] = weight;
                 filter_coefficents[2 * k] = weight;
             }
             else if (k <= high)
             {
-                filter_coefficents[2 * k - 1] = 1.0;
+                filter_coefficents[re] = 1.0;
                 filter_coefficents[2 * k] = 1.0;
             }
             else
@@ -193,15 +194,15 @@ internal class segy_filter : IDisposable
                     double step = -2.0 / taper;
                     // The weight reduces to 1-(k-high)/taper and reaches 0 at ramp_end.
                     double weight = (1.0 - high * step + k * step + 1.0) * 0.5;
-                    filter_coefficents[2 * k - 1] = weight;
+                    filter_coefficents[re] = weight;
                     filter_coefficents[2 * k] = weight;
                 }
                 else if (k > ramp_end)
                 {
                     int index = k * 2;
-                    if (index - 1 < fft_number)
+                    if (re < fft_number)
                     {
-                        filter_coefficents[index - 1] = 0.0;
+                        filter_coefficents[re] = 0.0;
                     }
                     if (index < fft_number)
                     {
