@@ -49,6 +49,7 @@ internal class segy_filter : IDisposable
     /// <summary>
     /// The flag guards the frees, and clearing it makes a second call or Dispose a no-op, so
     /// pointers are never freed twice.
+    /// Clearing the length too makes the next spectrum call allocate again.
     /// </summary>
     public unsafe void Deallocate()
     {
@@ -81,6 +82,7 @@ internal class segy_filter : IDisposable
             }
         }
         fft_initialized = false;
+        fft_number = 0;
     }
 
     public unsafe void set_fft_number(int n)

@@ -34,6 +34,10 @@ public class FilterTests
             filter.Dispose();
             filter.Deallocate();
             Assert.Equal(-1, filter.get_fft_number());
+
+            // The same length after Deallocate allocates again.
+            Assert.Equal(odd, filter.get_amplitude_spectrum(cosines(63, 2, 5)));
+            Assert.Equal(63, filter.get_fft_number());
         }
     }
 

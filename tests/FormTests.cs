@@ -23,6 +23,8 @@ public class Form1Tests
             item.PerformClick();
             Assert.False(check.Checked);
             Assert.Equal("Enable SEGY Noise File", item.Text);
+            // A second Dispose, as Mono's Application.Exit gives after an unhandled error, frees nothing twice.
+            form.Dispose();
         }
     }
 }

@@ -277,6 +277,8 @@ namespace SEGY
 
 		private void button7_Click(object sender, EventArgs e)
 		{
+			// With nothing selected there is no file to convert.
+			if (this.listBox_sgyjp2.SelectedIndex < 0) return;
 			this.folderBrowserDialog1.Description = "Enter path for output";
 			if (this.folderBrowserDialog1.ShowDialog() == DialogResult.OK)
 			{

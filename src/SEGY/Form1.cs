@@ -334,6 +334,10 @@ namespace SEGY
             Module1.delete(input_segy);
             Module1.delete(SP_segy);
             Module1.delete(SP_trace);
+            // Mono's Application.Exit after an unhandled error disposes the form twice.
+            input_segy = null;
+            SP_segy = null;
+            SP_trace = null;
         }
 
         private void DisposeComponents()
