@@ -58,27 +58,27 @@ internal class segy_filter : IDisposable
             double* data_buffer = data;
             if (data_buffer != null)
             {
-                Module1.delete(data_buffer);
+                NativeMethods.free(data_buffer);
             }
             gsl_fft_real_wavetable* real_table = real;
             if (real_table != null)
             {
-                Module1.gsl_fft_real_wavetable_free(real_table);
+                NativeMethods.gsl_fft_real_wavetable_free(real_table);
             }
             gsl_fft_real_workspace* workspace = work;
             if (workspace != null)
             {
-                Module1.gsl_fft_real_workspace_free(workspace);
+                NativeMethods.gsl_fft_real_workspace_free(workspace);
             }
             gsl_fft_halfcomplex_wavetable* halfcomplex_table = hc;
             if (halfcomplex_table != null)
             {
-                Module1.gsl_fft_halfcomplex_wavetable_free(halfcomplex_table);
+                NativeMethods.gsl_fft_halfcomplex_wavetable_free(halfcomplex_table);
             }
             double* coefficients = filter_coefficents;
             if (coefficients != null)
             {
-                Module1.delete(coefficients);
+                NativeMethods.free(coefficients);
             }
         }
         fft_initialized = false;
@@ -89,9 +89,9 @@ internal class segy_filter : IDisposable
     {
         fft_initialized = true;
         fft_number = n;
-        work = Module1.gsl_fft_real_workspace_alloc((uint)n);
-        real = Module1.gsl_fft_real_wavetable_alloc((uint)n);
-        hc = Module1.gsl_fft_halfcomplex_wavetable_alloc((uint)n);
+        work = NativeMethods.gsl_fft_real_workspace_alloc((uint)n);
+        real = NativeMethods.gsl_fft_real_wavetable_alloc((uint)n);
+        hc = NativeMethods.gsl_fft_halfcomplex_wavetable_alloc((uint)n);
         // Four extra doubles leave room for the filter loop, which writes indices up to 2*half,
         // i.e. n+1 for odd n.
         int count = unchecked(n + 4);
@@ -106,7 +106,7 @@ internal class segy_filter : IDisposable
         {
             data_bytes = uint.MaxValue;
         }
-        data = (double*)Module1.@new(data_bytes);
+        data = (double*)NativeMethods.allocate(data_bytes);
         uint coefficient_bytes;
         if ((uint)count <= 536870911u)
         {
@@ -116,7 +116,7 @@ internal class segy_filter : IDisposable
         {
             coefficient_bytes = uint.MaxValue;
         }
-        filter_coefficents = (double*)Module1.@new(coefficient_bytes);
+        filter_coefficents = (double*)NativeMethods.allocate(coefficient_bytes);
     }
 
     /// <summary>
@@ -239,7 +239,7 @@ internal class segy_filter : IDisposable
             data[i] = x[i];
         }
         // Output is halfcomplex: data[0] is DC, and for even n data[n-1] is the real Nyquist term.
-        Module1.gsl_fft_real_transform(data, 1u, (uint)fft_number, real, work);
+        NativeMethods.gsl_fft_real_transform(data, 1u, (uint)fft_number, real, work);
         int length = fft_number;
         double[] array = new double[length];
         int k = 1;
@@ -279,7 +279,7 @@ internal class segy_filter : IDisposable
         {
             data[i] = x[i];
         }
-        Module1.gsl_fft_real_transform(data, 1u, (uint)fft_number, real, work);
+        NativeMethods.gsl_fft_real_transform(data, 1u, (uint)fft_number, real, work);
         int length = fft_number;
         double[] array = new double[length];
         for (int i = 0; i < length; i++)
@@ -301,7 +301,7 @@ internal class segy_filter : IDisposable
             data[i] = x[i];
         }
         // The GSL inverse scales by 1/n, so filter returns samples at the input's scale.
-        Module1.gsl_fft_halfcomplex_inverse(data, 1u, (uint)fft_number, hc, work);
+        NativeMethods.gsl_fft_halfcomplex_inverse(data, 1u, (uint)fft_number, hc, work);
         int length = fft_number;
         double[] array = new double[length];
         for (int i = 0; i < length; i++)

@@ -236,12 +236,12 @@ namespace SEGY
             // Raw 624-byte block from the native allocator. It has to be large enough for a
             // CSegyFileIn, since the pointer is used as one. A null block is returned as null
             // without further calls.
-            CSegyFileIn* memory = (CSegyFileIn*)Module1.@new(624u);
+            CSegyFileIn* memory = (CSegyFileIn*)NativeMethods.allocate(624u);
             if (memory == null) return null;
             bool constructed = false;
             try
             {
-                CSegyFileIn* result = Module1.tp(memory);
+                CSegyFileIn* result = NativeMethods.construct_segy_file_in(memory);
                 // Set only after the call returns, so the finally block can tell a normal return
                 // from an exception.
                 constructed = true;
@@ -251,25 +251,25 @@ namespace SEGY
             {
                 // Frees the raw block only when the call on it threw, so a failed setup leaks
                 // nothing. On success the caller owns the pointer.
-                if (!constructed) Module1.delete((void*)memory);
+                if (!constructed) NativeMethods.free((void*)memory);
             }
         }
 
         private static CSegyTrace* CreateSegyTrace()
         {
             // Same pattern as CreateSegyFileIn, with a 96-byte block used as a CSegyTrace.
-            CSegyTrace* memory = (CSegyTrace*)Module1.@new(96u);
+            CSegyTrace* memory = (CSegyTrace*)NativeMethods.allocate(96u);
             if (memory == null) return null;
             bool constructed = false;
             try
             {
-                CSegyTrace* result = Module1.rr(memory);
+                CSegyTrace* result = NativeMethods.construct_segy_trace(memory);
                 constructed = true;
                 return result;
             }
             finally
             {
-                if (!constructed) Module1.delete((void*)memory);
+                if (!constructed) NativeMethods.free((void*)memory);
             }
         }
 
@@ -331,9 +331,9 @@ namespace SEGY
         private void adr()
         {
             DisposeComponents();
-            Module1.delete(input_segy);
-            Module1.delete(SP_segy);
-            Module1.delete(SP_trace);
+            NativeMethods.free(input_segy);
+            NativeMethods.free(SP_segy);
+            NativeMethods.free(SP_trace);
             // Mono's Application.Exit after an unhandled error disposes the form twice.
             input_segy = null;
             SP_segy = null;

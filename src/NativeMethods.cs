@@ -33,14 +33,14 @@ public struct gsl_fft_real_workspace
 /// All native calls of the program: the native heap, the segy blocks set up in it, and GSL's real
 /// FFT from libgsl.so.27, whose size_t is 64-bit.
 /// </summary>
-public static unsafe class Module1
+public static unsafe class NativeMethods
 {
     private const string gsl = "libgsl.so.27";
 
     /// <summary>
     /// Returns null when the block can't be had.
     /// </summary>
-    public static void* @new(uint size)
+    public static void* allocate(uint size)
     {
         try
         {
@@ -52,18 +52,18 @@ public static unsafe class Module1
         }
     }
 
-    public static void delete(void* block)
+    public static void free(void* block)
     {
         Marshal.FreeHGlobal((IntPtr)block);
     }
 
-    public static CSegyFileIn* tp(CSegyFileIn* segy)
+    public static CSegyFileIn* construct_segy_file_in(CSegyFileIn* segy)
     {
         *segy = new CSegyFileIn();
         return segy;
     }
 
-    public static CSegyTrace* rr(CSegyTrace* trace)
+    public static CSegyTrace* construct_segy_trace(CSegyTrace* trace)
     {
         *trace = new CSegyTrace();
         return trace;
