@@ -13,7 +13,7 @@ namespace SEGY
 			{
 				try
 				{
-					this.adr();
+					this.release_resources();
 				}
 				finally
 				{

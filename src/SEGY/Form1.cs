@@ -328,7 +328,7 @@ namespace SEGY
 
         }
 
-        private void adr()
+        private void release_resources()
         {
             DisposeComponents();
             NativeMethods.free(input_segy);
