@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 /// <summary>
 /// Holds native GSL real-FFT tables and two buffers sized for one trace length; a trace of another
@@ -55,30 +54,25 @@ internal class segy_filter : IDisposable
     {
         if (fft_initialized)
         {
-            double* data_buffer = data;
-            if (data_buffer != null)
+            if (data != null)
             {
-                NativeMethods.free(data_buffer);
+                NativeMethods.free(data);
             }
-            gsl_fft_real_wavetable* real_table = real;
-            if (real_table != null)
+            if (real != null)
             {
-                NativeMethods.gsl_fft_real_wavetable_free(real_table);
+                NativeMethods.gsl_fft_real_wavetable_free(real);
             }
-            gsl_fft_real_workspace* workspace = work;
-            if (workspace != null)
+            if (work != null)
             {
-                NativeMethods.gsl_fft_real_workspace_free(workspace);
+                NativeMethods.gsl_fft_real_workspace_free(work);
             }
-            gsl_fft_halfcomplex_wavetable* halfcomplex_table = hc;
-            if (halfcomplex_table != null)
+            if (hc != null)
             {
-                NativeMethods.gsl_fft_halfcomplex_wavetable_free(halfcomplex_table);
+                NativeMethods.gsl_fft_halfcomplex_wavetable_free(hc);
             }
-            double* coefficients = filter_coefficents;
-            if (coefficients != null)
+            if (filter_coefficents != null)
             {
-                NativeMethods.free(coefficients);
+                NativeMethods.free(filter_coefficents);
             }
         }
         fft_initialized = false;
@@ -94,7 +88,7 @@ internal class segy_filter : IDisposable
         hc = NativeMethods.gsl_fft_halfcomplex_wavetable_alloc((uint)n);
         // Four extra doubles leave room for the filter loop, which writes indices up to 2*half,
         // i.e. n+1 for odd n.
-        int count = unchecked(n + 4);
+        int count = n + 4;
         uint data_bytes;
         // 536870911 is the largest count whose size times 8 still fits in a uint; larger counts
         // request uint.MaxValue so the allocation fails instead of wrapping to a small block.
@@ -144,12 +138,10 @@ internal class segy_filter : IDisposable
         fnyq = fnyquist;
         // Frequencies become bin indices as f*half/fnyq; n=1000, fnyq=250 gives 2 bins per Hz, so
         // flow=10, attenuation=5 means low=20, taper=10.
-        int half = (int)Math.Ceiling((double)fft_number * 0.5);
-        double half_length = half;
-        double nyquist = fnyq;
-        int taper = (int)(fatten * half_length / nyquist);
-        int low = (int)(flo * half_length / nyquist);
-        int high = (int)(fhi * half_length / nyquist);
+        int half = (int)Math.Ceiling(fft_number * 0.5);
+        int taper = (int)(fatten * half / fnyq);
+        int low = (int)(flo * half / fnyq);
+        int high = (int)(fhi * half / fnyq);
         int k = 0;
         if (k > half)
         {
@@ -240,17 +232,16 @@ internal class segy_filter : IDisposable
         }
         // Output is halfcomplex: data[0] is DC, and for even n data[n-1] is the real Nyquist term.
         NativeMethods.gsl_fft_real_transform(data, 1u, (uint)fft_number, real, work);
-        int length = fft_number;
-        double[] array = new double[length];
+        double[] spectrum = new double[fft_number];
         int k = 1;
-        bool even = length % 2 == 0;
-        int last = length / 2;
-        array[0] = Math.Abs(*data);
+        bool even = fft_number % 2 == 0;
+        int last = fft_number / 2;
+        spectrum[0] = Math.Abs(*data);
         // Nyquist has no imaginary part, so the pair loop stops one bin short; n=8 gives bins 1..3
         // from pairs, 4 from data[7], and 5..7 mirrored.
         if (even)
         {
-            array[last] = Math.Abs(data[fft_number - 1]);
+            spectrum[last] = Math.Abs(data[fft_number - 1]);
             last--;
         }
         if (1 <= last)
@@ -259,13 +250,13 @@ internal class segy_filter : IDisposable
             {
                 double re = data[2 * k - 1];
                 double im = data[2 * k];
-                array[k] = Math.Sqrt(im * im + re * re);
-                array[fft_number - k] = array[k];
+                spectrum[k] = Math.Sqrt(im * im + re * re);
+                spectrum[fft_number - k] = spectrum[k];
                 k++;
             }
             while (k <= last);
         }
-        return array;
+        return spectrum;
     }
 
     public unsafe double[] get_complex_amplitude_spectrum(double[] x)
@@ -280,13 +271,12 @@ internal class segy_filter : IDisposable
             data[i] = x[i];
         }
         NativeMethods.gsl_fft_real_transform(data, 1u, (uint)fft_number, real, work);
-        int length = fft_number;
-        double[] array = new double[length];
-        for (int i = 0; i < length; i++)
+        double[] spectrum = new double[fft_number];
+        for (int i = 0; i < fft_number; i++)
         {
-            array[i] = data[i];
+            spectrum[i] = data[i];
         }
-        return array;
+        return spectrum;
     }
 
     public unsafe double[] invert_complex_amplitude_spectrum(double[] x)
@@ -302,16 +292,15 @@ internal class segy_filter : IDisposable
         }
         // The GSL inverse scales by 1/n, so filter returns samples at the input's scale.
         NativeMethods.gsl_fft_halfcomplex_inverse(data, 1u, (uint)fft_number, hc, work);
-        int length = fft_number;
-        double[] array = new double[length];
-        for (int i = 0; i < length; i++)
+        double[] samples = new double[fft_number];
+        for (int i = 0; i < fft_number; i++)
         {
-            array[i] = data[i];
+            samples[i] = data[i];
         }
-        return array;
+        return samples;
     }
 
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
         if (disposing)
         {
