@@ -291,8 +291,7 @@ namespace SEGY
 				
                 if (this.dateTimePicker_max.Enabled)
                 {
-                    string start_time = string.Concat(new object[] { "_subrecord_", this.dateTimePicker_min.Value.DayOfYear, "_", this.dateTimePicker_min.Value.ToString("HHmm"), "_", this.dateTimePicker_max.Value.DayOfYear, "_", this.dateTimePicker_max.Value.ToString("HHmm"), "_jp2.sgy" });
-                    SEGYname = start_time;
+                    SEGYname = string.Concat(new object[] { "_subrecord_", this.dateTimePicker_min.Value.DayOfYear, "_", this.dateTimePicker_min.Value.ToString("HHmm"), "_", this.dateTimePicker_max.Value.DayOfYear, "_", this.dateTimePicker_max.Value.ToString("HHmm"), "_jp2.sgy" });
                 }
                 else
                 {

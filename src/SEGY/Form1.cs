@@ -251,7 +251,7 @@ namespace SEGY
             {
                 // Frees the raw block only when the call on it threw, so a failed setup leaks
                 // nothing. On success the caller owns the pointer.
-                if (!constructed) NativeMethods.free((void*)memory);
+                if (!constructed) NativeMethods.free(memory);
             }
         }
 
@@ -269,7 +269,7 @@ namespace SEGY
             }
             finally
             {
-                if (!constructed) NativeMethods.free((void*)memory);
+                if (!constructed) NativeMethods.free(memory);
             }
         }
 
@@ -342,11 +342,10 @@ namespace SEGY
 
         private void DisposeComponents()
         {
-            IContainer container = components;
             // components stays null when the designer added no component that needs it.
-            if (container != null)
+            if (components != null)
             {
-                container.Dispose();
+                components.Dispose();
             }
         }
     }
